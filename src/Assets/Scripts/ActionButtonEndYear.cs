@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+
+public class ActionButtonEndYear : MonoBehaviour
+{
+    public TextMeshProUGUI charges; 
+}

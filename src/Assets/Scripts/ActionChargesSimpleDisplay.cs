@@ -1,0 +1,7 @@
+using UnityEngine;
+using TMPro;
+
+public class ActionChargesSimpleDisplay : MonoBehaviour
+{
+    public TextMeshProUGUI text;
+}

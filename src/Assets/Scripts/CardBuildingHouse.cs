@@ -1,0 +1,35 @@
+using UnityEngine;
+
+[CreateAssetMenu(menuName = "Cards/Building House")]
+public class CardBuildingHouse : CardBase
+{
+    private void OnEnable()
+    {
+        cardType = CardType.BuildingHouse;
+    }
+
+    public override Color GetBackgroundColor()
+    {
+        return Constants.COLOR_HOUSE_BUILDING;
+    }
+
+    public override string GetName()
+    {
+        return BuildingDatabase.Instance.house.buildingName;
+    }
+
+    public override Sprite GetIcon()
+    {
+        return BuildingDatabase.Instance.house.buildingIcon;
+    }
+    
+    public override BuildingData GetBuildingData()
+    {
+        return BuildingDatabase.Instance.house;
+    }
+
+    public override string GetDescription()
+    {
+       return BuildingDatabase.Instance.house.description;
+    }
+}

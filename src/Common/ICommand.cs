@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface ICommand
+{
+    void Execute();
+    void Cancel();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum TileState
+{
+    Idle,
+    Empowered,
+    Cursed
+}

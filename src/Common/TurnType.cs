@@ -1,0 +1,1 @@
+public enum TurnType { ResourceBuilding, HouseBuilding, Action, Taxes, Reward };

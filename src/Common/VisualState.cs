@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum VisualState
+{
+    FaceUp,
+    FaceDown,
+    FaceDownSelectable
+}

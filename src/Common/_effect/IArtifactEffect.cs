@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IArtifactEffect
+{
+    void Apply(ArtifactData data, ArtifactContext ctx);
+}

@@ -1,0 +1,6 @@
+public class HouseAdjacentEmpowerBonusEffect : IArtifactEffect {
+    public void Apply(ArtifactData data, ArtifactContext ctx)
+    {
+        ctx.houseAdjacentEmpowerBonusMultiplier *=data.value;
+    }
+}

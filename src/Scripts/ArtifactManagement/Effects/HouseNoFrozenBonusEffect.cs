@@ -1,0 +1,7 @@
+public class HouseNoFrozenBonusEffect : IArtifactEffect
+{
+    public void Apply(ArtifactData data, ArtifactContext ctx)
+    {
+        ctx.houseNoDFrozenMultiplier *= data.value;
+    }
+}

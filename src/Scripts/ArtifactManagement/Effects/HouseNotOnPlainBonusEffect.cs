@@ -1,0 +1,7 @@
+public class HouseNotOnPlainBonusEffect : IArtifactEffect
+{
+    public void Apply(ArtifactData data, ArtifactContext ctx)
+    {
+        ctx.houseNotOnPlainBonusMultiplier *= data.value;
+    }
+}
