@@ -19,5 +19,6 @@ public enum GameState
     EndYearUI,
     BeginYearUI,
     ChoiceArtifactUI,
+    Turn,
     EndTurn
 }

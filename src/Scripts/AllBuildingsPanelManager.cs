@@ -1,4 +1,3 @@
-using Infrastructures;
 using UnityEngine;
 using UnityEngine.UI;
 

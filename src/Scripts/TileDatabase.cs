@@ -1,6 +1,5 @@
 using System.Linq;
 using AYellowpaper.SerializedCollections;
-using Infrastructures;
 using UnityEngine;
 
 public class TileDatabase : MonoBehaviour

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static ActionBase;
 using Debug = UnityEngine.Debug;
 
 public class GameManager : MonoBehaviour

@@ -27,8 +27,8 @@ public class ArtifactContext
     // --------------------------------------
     // Actions & choix de mouvements
     // --------------------------------------
-    public float actionMoveFreeChanceMultiplier = 1f;
-    public float actionRerollFreeChanceMultiplier = 1f;
+    public float actionMoveFreeChanceMultiplier = 0f;
+    public float actionRerollFreeChanceMultiplier = 0f;
     public bool gameplayCursedActAsEmpowered = false;
     
     // -----------------------------
