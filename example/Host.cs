@@ -194,20 +194,19 @@ public class Host
         {
             var target = t.gameObject;
             var button = command == "click" ? target.GetComponent<Button>() : null;
-            var handlers = target.GetComponents<MonoBehaviour>().Where(c => command switch
+            var calls = command switch
             {
-                "hover" => c is IPointerEnterHandler,
-                "leave" => c is IPointerExitHandler,
-                _ => c is IPointerClickHandler
-            }).ToList();
-            if (!button && handlers.Count == 0) continue;
-            if (button && !Clickable(target, button) && handlers.Count == 0) return $"{target.name} is not interactable";
-            if (button && Clickable(target, button)) button.onClick.Invoke();
-            foreach (var h in handlers)
+                "hover" => target.GetComponents<IPointerEnterHandler>().Select(h => (Action)(() => h.OnPointerEnter(data))),
+                "leave" => target.GetComponents<IPointerExitHandler>().Select(h => (Action)(() => h.OnPointerExit(data))),
+                _ => target.GetComponents<IPointerClickHandler>().Select(h => (Action)(() => h.OnPointerClick(data)))
+            };
+            if (button && Clickable(target, button)) calls = calls.Prepend(button.onClick.Invoke);
+            else if (button && !calls.Any()) return $"{target.name} is not interactable";
+            if (!calls.Any()) continue;
+            foreach (var call in calls.ToList())
             {
-                if (h is IPointerClickHandler click && command.EndsWith("click")) click.OnPointerClick(data);
-                else if (h is IPointerEnterHandler enter && command == "hover") enter.OnPointerEnter(data);
-                else if (h is IPointerExitHandler exit && command == "leave") exit.OnPointerExit(data);
+                try { call(); }
+                catch (Exception e) { Debug.LogException(e); } // as the event system does
             }
             return null;
         }

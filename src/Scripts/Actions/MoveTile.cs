@@ -9,7 +9,7 @@ public class MoveTile : ICommand
     // MapClickHandler, in ActionMoveTile
     public void OnTileClicked(TileNode node)
     {
-        if (node == null || node.isHidden || node.buildingGameObject != null || node == first) return;
+        if (node.isHidden || node.buildingGameObject != null || node == first) return;
 
         if (first == null)
         {

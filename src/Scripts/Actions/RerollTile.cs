@@ -9,7 +9,7 @@ public class RerollTile : ICommand
     // MapClickHandler, in ActionReroll
     public void OnTileClicked(TileNode node)
     {
-        if (node == null || node.isHidden || node.buildingGameObject != null) return;
+        if (node.isHidden || node.buildingGameObject != null) return;
 
         target = node;
         MapManager.Instance.ClearHighlight();

@@ -9,14 +9,8 @@ public static class GameRng
     public static int ReseedFromTime()
     {
         int seed = (int)(DateTime.Now.Ticks & int.MaxValue);
-        Reseed(seed);
-        return seed;
-    }
-
-    public static void Reseed(int seed)
-    {
         rng = new Random(seed);
-        UnityEngine.Debug.Log($"[GameRng] Seed {seed}");
+        return seed;
     }
 
     public static int Next(int maxExclusive) => rng.Next(maxExclusive);
