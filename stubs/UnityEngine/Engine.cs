@@ -51,14 +51,18 @@ namespace UnityEngine
             starts.Count == 0 && destroys.Count == 0 && nextScene == null && !BusyChecks.Any(b => b())
             && coroutines.All(c => c.done || c.wait is Coroutine w && !w.done || c.wait is WaitUntil u && u.keepWaiting);
 
+        static Collider2D pressed;
+
         public static void Frame()
         {
-            if (Input.GetMouseButtonUp(0) && Camera.main is Camera cam)
+            // OnMouseUpAsButton: released over the collider that the press began on
+            if ((Input.GetMouseButtonDown(0) || Input.GetMouseButtonUp(0)) && Camera.main is Camera cam)
             {
                 Vector2 p = cam.ScreenToWorldPoint(Input.mousePosition);
                 var hit = objects.Where(g => g.inScene && g.activeInHierarchy)
                     .SelectMany(g => g.comps.OfType<Collider2D>()).LastOrDefault(c => c.enabled && c.Contains(p));
-                if (hit != null) foreach (var m in hit.go.GetComponents<MonoBehaviour>()) Send(m, "OnMouseUpAsButton");
+                if (Input.GetMouseButtonDown(0)) pressed = hit;
+                else if (hit != null && hit == pressed) foreach (var m in hit.go.GetComponents<MonoBehaviour>()) Send(m, "OnMouseUpAsButton");
             }
             var st = Sorted(starts);
             starts.Clear();
