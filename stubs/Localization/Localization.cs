@@ -11,27 +11,18 @@ namespace UnityEngine.Localization
     {
         public string Code { get; }
         public LocaleIdentifier(string code) { Code = code; }
-        public static implicit operator LocaleIdentifier(string code) => new LocaleIdentifier(code);
-        public override string ToString() => Code;
     }
 
     public class Locale
     {
         public LocaleIdentifier Identifier { get; }
-        public string LocaleName { get; }
-        public Locale(string code, string name) { Identifier = code; LocaleName = name; }
-        public override string ToString() => LocaleName + " (" + Identifier.Code + ")";
+        public Locale(string code) { Identifier = new LocaleIdentifier(code); }
     }
 
+    // An inspector field of BeginYearPanel's, which nothing reads
     [System.Serializable]
     public class LocalizedString
     {
-        public TableReference TableReference;
-        public TableEntryReference TableEntryReference;
-        public LocalizedString() { }
-        public LocalizedString(TableReference table, TableEntryReference entry) { TableReference = table; TableEntryReference = entry; }
-        public string GetLocalizedString(params object[] args) =>
-            LocalizationSettings.StringDatabase.GetLocalizedString(TableReference, TableEntryReference, args);
     }
 }
 
@@ -42,7 +33,6 @@ namespace UnityEngine.Localization.Tables
         public string TableCollectionName { get; }
         public TableReference(string name) { TableCollectionName = name; }
         public static implicit operator TableReference(string name) => new TableReference(name);
-        public override string ToString() => TableCollectionName;
     }
 
     public struct TableEntryReference
@@ -50,7 +40,6 @@ namespace UnityEngine.Localization.Tables
         public string Key { get; }
         public TableEntryReference(string key) { Key = key; }
         public static implicit operator TableEntryReference(string key) => new TableEntryReference(key);
-        public override string ToString() => Key;
     }
 }
 
@@ -58,8 +47,7 @@ namespace UnityEngine.Localization.Settings
 {
     public class LocalesProvider
     {
-        public List<Locale> Locales { get; } = new List<Locale> { new Locale("en", "English"), new Locale("fr", "French") };
-        public Locale GetLocale(LocaleIdentifier id) => Locales.Find(l => l.Identifier.Code == id.Code);
+        public List<Locale> Locales { get; } = new List<Locale> { new Locale("en"), new Locale("fr") };
     }
 
     public class LocalizedStringDatabase
