@@ -30,7 +30,6 @@ public class MoveTile : ICommand
         (first.state, second.state) = (second.state, first.state);
         MapManager.Instance.PaintTile(first.tileType, first.cellPosition);
         MapManager.Instance.PaintTile(second.tileType, second.cellPosition);
-        MapManager.Instance.UpdateGraph();
         TurnManager.Instance.RefreshAllTilesConsumption(true);
         Debug.Log($"[MoveTile] Swapped {first.cellPosition} and {second.cellPosition}");
 

@@ -28,9 +28,7 @@ public class RerollTile : ICommand
     {
         if (target == null || targetType == TileType.None) return;
 
-        target.tileType = targetType;
         MapManager.Instance.PaintTile(targetType, target.cellPosition);
-        MapManager.Instance.UpdateGraph();
         TurnManager.Instance.RefreshAllTilesConsumption(true);
         Debug.Log($"[RerollTile] {target.cellPosition} -> {targetType}");
 
