@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -188,7 +189,11 @@ public class ArtifactYearActionTests
         Assert.Contains("Mana: \"70\"", g.Ui());
         Assert.Equal(GameState.Idle, GameManager.Instance.gameState);
 
+        Engine.SceneObjects.First(o => o.name == "Canvas").GetComponent<Canvas>().worldCamera = null; // overlay: no camera
         g.Run("click RerollTile", Tile(a));
+        var panel = Engine.SceneObjects.First(o => o.name == "RerollTileChoices").transform.position;
+        var screen = Camera.main.WorldToScreenPoint(a.position);
+        Assert.Equal((screen.x, screen.y + 40f), (panel.x, panel.y));
         var choices = Lines(g, "RerollTileButton");
         Assert.Equal(6, choices.Length);
         Assert.DoesNotContain(choices, l => l.EndsWith("tile_" + a.tileType));
@@ -257,6 +262,17 @@ public class ArtifactYearActionTests
         g.Run("rmb");
         Assert.Empty(Lines(g, "RerollTileButton"));
         Assert.Equal(100, GameManager.Instance.CurrentMana);
+
+        // A command run and waited for ends its wait when it is cancelled
+        bool ended = false;
+        IEnumerator RunAndWait()
+        {
+            yield return ActionManager.Instance.RunInstantAndWait(new RerollTile());
+            ended = true;
+        }
+        ActionManager.Instance.StartCoroutine(RunAndWait());
+        g.Run("rmb");
+        Assert.True(ended);
     }
 
     [Fact]

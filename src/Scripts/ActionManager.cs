@@ -109,10 +109,12 @@ public class ActionManager : MonoBehaviour
             {
                 done = true;
                 OnCommandExecuted -= Handler;
+                OnCommandCancelled -= Handler;
             }
         }
 
         OnCommandExecuted += Handler;
+        OnCommandCancelled += Handler;
         RunInstantCommand(cmd, autoConfirm: false);
 
         yield return new WaitUntil(() => done);

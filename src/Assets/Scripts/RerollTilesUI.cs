@@ -39,7 +39,7 @@ public class RerollTilesUI : MonoBehaviour
         }
         canvas.gameObject.SetActive(false); // pour éviter qu'on voit le panel au mauvais endroit
 
-        Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(rootCanvas.worldCamera, worldPos);
+        Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(Camera.main, worldPos);
         screenPos.y += yOffset;
         if (RectTransformUtility.ScreenPointToLocalPointInRectangle(
                 rootCanvas.transform as RectTransform,
