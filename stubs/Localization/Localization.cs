@@ -19,7 +19,7 @@ namespace UnityEngine.Localization
         public Locale(string code) { Identifier = new LocaleIdentifier(code); }
     }
 
-    // An inspector field of BeginYearPanel's, which nothing reads
+    // An inspector field of BeginYearPanelManager's, which nothing reads
     [System.Serializable]
     public class LocalizedString
     {
