@@ -336,7 +336,7 @@ public class ChoiceCardManager : MonoBehaviour
         {
             DeckManager.Instance.handCards.Remove(inHand);
             GameObject.Destroy(inHand.gameObject);
-            DeckManager.Instance.RefreshandCardsPosition();
+            DeckManager.Instance.RefreshHandCardsPosition();
         }
 
         if (DeckManager.Instance.deckCards.Contains(ui.Card))

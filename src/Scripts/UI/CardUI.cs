@@ -273,7 +273,7 @@ public class CardUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler,
                 break;
 
             case GameState.Idle:
-                StartCoroutine(LeftCLick_HandleIdle());
+                StartCoroutine(LeftClick_HandleIdle());
                 break;
 
             case GameState.ChoiceCardUI:
@@ -339,9 +339,9 @@ public class CardUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler,
         }
     }
 
-    public IEnumerator LeftCLick_HandleIdle()
+    public IEnumerator LeftClick_HandleIdle()
     {
-        Debug.Log("LeftCLick_HandleIdle");
+        Debug.Log("LeftClick_HandleIdle");
 
         switch (Card.cardType)
         {

@@ -230,7 +230,7 @@ public class TurnManager : MonoBehaviour
 
         if (GameManager.Instance.gameState == GameState.Idle)
         {
-            StartCoroutine(EndTurnCouroutine());
+            StartCoroutine(EndTurnCoroutine());
         }
         else
         {
@@ -238,11 +238,11 @@ public class TurnManager : MonoBehaviour
         }
     }
 
-    public IEnumerator EndTurnCouroutine()
+    public IEnumerator EndTurnCoroutine()
     {
         GameManager.Instance.ChangeState(GameState.EndTurn);
 
-        Debug.Log("EndTurnCouroutine");
+        Debug.Log("EndTurnCoroutine");
 
         CardDetails.Instance.Close();
 
@@ -601,11 +601,11 @@ public class TurnManager : MonoBehaviour
         if (discarded <= 0) return; // rien à faire
 
         float delta = ctx.taxReductionPerDiscardPerCard * discarded; // % gagné ce tick
-        float newPersistent = Mathf.Min(yearlyTaxReduction + delta, ctx.taxReductionPerDiscardMax); // cap annuel
+        float newReduction = Mathf.Min(yearlyTaxReduction + delta, ctx.taxReductionPerDiscardMax); // cap annuel
 
-        if (!Mathf.Approximately(newPersistent, yearlyTaxReduction))
+        if (!Mathf.Approximately(newReduction, yearlyTaxReduction))
         {
-            yearlyTaxReduction = Mathf.Clamp01(newPersistent);
+            yearlyTaxReduction = Mathf.Clamp01(newReduction);
             OnTaxesChanged?.Invoke(taxes, TaxReductionRatio);
         }
 

@@ -121,7 +121,7 @@ public class DeckManager : MonoBehaviour
 
         Destroy(sourceCard.gameObject);
         handCards.Remove(sourceCard);
-        RefreshandCardsPosition();
+        RefreshHandCardsPosition();
     }
 
     public IEnumerator ResetHandAndDeck()
@@ -302,7 +302,7 @@ public class DeckManager : MonoBehaviour
         }
     }
 
-    public void RefreshandCardsPosition()
+    public void RefreshHandCardsPosition()
     {
         float scaledSpacingHandCards = GetScaledCardSpacing(spacingHandCards);
 
@@ -327,7 +327,7 @@ public class DeckManager : MonoBehaviour
         {
             handCards.Remove(card);
             card.SendCardToDiscardAnimation(0.5f);
-            RefreshandCardsPosition();
+            RefreshHandCardsPosition();
             card.Card.cardState = CardBase.CardState.idle;
             discardedCards.Add(card.Card);
 
@@ -443,7 +443,7 @@ public class DeckManager : MonoBehaviour
 
             handCards.Remove(card);
             card.SendCardToDiscardAnimation(0.5f);
-            RefreshandCardsPosition();
+            RefreshHandCardsPosition();
             card.Card.cardState = CardBase.CardState.idle;
             discardedCards.Add(card.Card);
             yield return new WaitForSeconds(delay);

@@ -16,12 +16,12 @@ public class ArtifactContext
     public float houseNotAdjacentToHouseBonusMultiplier = 1f;
     public float houseNotOnPlainBonusMultiplier = 1f;
     public float houseOnSameLineMultiplier = 1f;
-    public float houseAdjacentWaterForestEffect = 1f;
+    public float houseAdjacentWaterForestMultiplier = 1f;
     public float houseBestRowIncomeBonusMultiplier = 1f;
     public float houseBuiltAfterTurn3BonusMultiplier = 1f;
     public float houseIncomeIfDeckEmptyMultiplier = 1f;
     public float houseFullDiscardMultiplier = 1f;
-    public float houseNoDFrozenMultiplier = 1f;
+    public float houseNoFrozenMultiplier = 1f;
     public List<ArtifactData> usedArtifacts;
     
     // --------------------------------------

@@ -2,6 +2,6 @@ public class HouseNoFrozenBonusEffect : IArtifactEffect
 {
     public void Apply(ArtifactData data, ArtifactContext ctx)
     {
-        ctx.houseNoDFrozenMultiplier *= data.value;
+        ctx.houseNoFrozenMultiplier *= data.value;
     }
 }

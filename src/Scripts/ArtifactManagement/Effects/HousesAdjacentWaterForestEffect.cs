@@ -2,6 +2,6 @@ public class HousesAdjacentWaterForestEffect : IArtifactEffect
 {
     public void Apply(ArtifactData data, ArtifactContext ctx)
     {
-        ctx.houseAdjacentWaterForestEffect *= data.value;
+        ctx.houseAdjacentWaterForestMultiplier *= data.value;
     }
 }

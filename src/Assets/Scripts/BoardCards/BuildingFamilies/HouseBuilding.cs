@@ -28,7 +28,7 @@ public class HouseBuilding : BuildingBase
         b.resourceLevel2Multiplier = ctx.resourceLevel2Multiplier;
         b.resourceLevel3Multiplier = ctx.resourceLevel3Multiplier;
         b.resourceLevel4Multiplier = ctx.resourceLevel4Multiplier;
-        ComputeProviderIncomeWithArtifats(ref b, ctx);
+        ComputeProviderIncomeWithArtifacts(ref b, ctx);
 
         // ADJACENCES
         b.adjacentWaterMultiplier = tileNode.IsAdjacentToWater() ? ctx.houseAdjacentWaterBonusMultiplier : 1f;
@@ -84,7 +84,7 @@ public class HouseBuilding : BuildingBase
             b.usedArtifacts.Add(ArtifactId.HouseBestRow);
         
         
-        b.adjacentWaterForestMultiplier = tileNode.IsAdjacentToAllTileTypes(TileType.Forest, TileType.Water) ? ctx.houseAdjacentWaterForestEffect : 1f;
+        b.adjacentWaterForestMultiplier = tileNode.IsAdjacentToAllTileTypes(TileType.Forest, TileType.Water) ? ctx.houseAdjacentWaterForestMultiplier : 1f;
         if(b.adjacentWaterForestMultiplier > 1f) b.usedArtifacts.Add(ArtifactId.HousesAdjacentWaterForest);
         
         b.builtAfterTurn3Multiplier = tileNode.buildingGameObject.GetComponent<HouseBuilding>().PlacedOnTurn > 3 ? ctx.houseBuiltAfterTurn3BonusMultiplier : 1f;
@@ -97,7 +97,7 @@ public class HouseBuilding : BuildingBase
         
         if (b.fullDiscardMultiplier > 1f) b.usedArtifacts.Add(ArtifactId.HouseFullDiscard);
 
-        b.noFrozenMultiplier = CarouselManager.Instance.NoCardsMarkedForFrozen() ? ctx.houseNoDFrozenMultiplier : 1f;
+        b.noFrozenMultiplier = CarouselManager.Instance.NoCardsMarkedForFrozen() ? ctx.houseNoFrozenMultiplier : 1f;
         if (b.noFrozenMultiplier > 1f) b.usedArtifacts.Add(ArtifactId.HouseNoFrozen);
         
         b.houseIncomeBonusFromExploration = TurnManager.Instance.GetHouseIncomeBonusFromRevealedTiles();
@@ -136,7 +136,7 @@ public class HouseBuilding : BuildingBase
     
     
     // ======= CALCUL =======
-    private void ComputeProviderIncomeWithArtifats(ref GoldBreakdown b, ArtifactContext ctx)
+    private void ComputeProviderIncomeWithArtifacts(ref GoldBreakdown b, ArtifactContext ctx)
     {     
         var providers = tileNode.neighbors
             .Select(n => n.buildingGameObject?.GetComponent<ResourceBuilding>())
@@ -276,9 +276,9 @@ public class HouseBuilding : BuildingBase
             Debug.LogWarning("[House] No popup (houseGainGoldPrefab or CanvasManager/MainCanvas is null)");
         }
 
-        foreach (var gain1 in gainGolds)
+        foreach (var gainGold in gainGolds)
         {
-            gain1.MoveUpInSeconds(2.5f);
+            gainGold.MoveUpInSeconds(2.5f);
         }
 
         yield return new WaitForSeconds(2f);
