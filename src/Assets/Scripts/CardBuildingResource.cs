@@ -17,7 +17,7 @@ public class CardBuildingResource : CardBase
 
     public override Color GetBackgroundColor()
     {
-        return new Color(0.89f, 0.89f, 0.89f, 1f);
+        return Constants.COLOR_RESOURCE_BUILDING;
     }
 
     public override string GetName()

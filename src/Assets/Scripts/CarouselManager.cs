@@ -139,8 +139,7 @@ public class CarouselManager : MonoBehaviour
             return TurnManager.Instance.GetCarouselCards(count);
         }
 
-        CardBase[] rolled = TurnManager.Instance.GetCarouselCards(count);
-        CardBase[] cards = rolled;
+        CardBase[] cards = TurnManager.Instance.GetCarouselCards(count);
         if (cards == null || cards.Length == 0) return cards;
 
         if (cards.Any(c => IsCardPlayableOnMap(c)))

@@ -87,7 +87,7 @@ public class ArtifactUIIconDisplay : MonoBehaviour, IPointerEnterHandler, IPoint
 
     public void RefreshLocalizedTexts()
     {
-        displayText.GetComponent<TextMeshProUGUI>().text =
+        displayText.text =
             LocalizationSettings.StringDatabase.GetLocalizedString(
                 "artifacts_names",
                 artifactData.id.ToString()

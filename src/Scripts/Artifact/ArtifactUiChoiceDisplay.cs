@@ -74,7 +74,7 @@ public class ArtifactUiChoiceDisplay : MonoBehaviour, IPointerEnterHandler, IPoi
 
     public void RefreshLocalizedTexts()
     {
-        displayText.GetComponent<TextMeshProUGUI>().text =
+        displayText.text =
             LocalizationSettings.StringDatabase.GetLocalizedString(
                 "artifacts_names",
                 artifactData.id.ToString()

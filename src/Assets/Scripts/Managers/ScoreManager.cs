@@ -49,7 +49,7 @@ public class ScoreManager : MonoBehaviour
         float efficiencyBonus = efficiency * efficiencyMaxBonus;
 
         // Chain % bonus: maxChain / target (0..1) * chainMaxBonus (50%)
-        float chainRatio = Mathf.Clamp01((float)maxChainLength / (float)Mathf.Max(1, targetChainLength));
+        float chainRatio = Mathf.Clamp01((float)maxChainLength / Mathf.Max(1, targetChainLength));
         float chainBonus = chainRatio * chainMaxBonus;
 
         // Combine as a single multiplier: 1 + sum(bonuses)

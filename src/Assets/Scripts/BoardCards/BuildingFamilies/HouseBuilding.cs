@@ -161,8 +161,7 @@ public class HouseBuilding : BuildingBase
                     _ => 1f
                 };
 
-                float levelMul = levelMultiplier; // 1f par défaut
-                int gain = Mathf.RoundToInt(outRes.goldGain * b.empowerMultiplier * levelMul);
+                int gain = Mathf.RoundToInt(outRes.goldGain * b.empowerMultiplier * levelMultiplier);
 
                 // accumulation par palier (base*tuile)
                 switch (outRes.ResourceLevel)
@@ -173,7 +172,7 @@ public class HouseBuilding : BuildingBase
                     case 4: b.resourceLevel4Gold += gain; break;
                 }
 
-                if (levelMul > 1f)
+                if (levelMultiplier > 1f)
                 {
                     // utilisés pour le flash UI
                     var art = outRes.ResourceLevel switch
