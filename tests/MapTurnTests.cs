@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 to 5: build, production chains, freeze, end of turn.
+// Build, production chains, freeze, end of turn.
 public class MapTurnTests
 {
     internal static MapManager M => MapManager.Instance;
@@ -149,7 +149,7 @@ public class MapTurnTests
     }
 }
 
-// Issue 3: the rules the map, tiles and buildings rest on.
+// The rules the map, tiles and buildings rest on.
 public class MapRuleTests
 {
     static MapManager M => MapManager.Instance;
