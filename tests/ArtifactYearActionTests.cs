@@ -84,6 +84,8 @@ public class ArtifactYearActionTests
         Assert.Equal(4, offered.Count);
         Assert.Empty(offered.Select(Shown).Intersect(owned));
         Assert.Equal(owned, toGive.Select(Shown));
+        var events = System.IO.File.ReadAllLines(System.IO.Path.Combine(g.SaveDir, "analytics.jsonl"));
+        Assert.Equal(4, events.Count(e => e.Contains("\"artifact_offered\"") && e.Contains("\"reward\"")));
 
         g.Run("click " + offered[0].Split(' ')[0]);
         Assert.Contains("ArtifactOk: [button, disabled]", g.Ui());
@@ -126,6 +128,7 @@ public class ArtifactYearActionTests
         Assert.Contains("EndYearTitle: \"Well done!\\nYear 1: 90% of the tax paid.\"", ui);
         Assert.Contains("YearScore: \"29\"", ui); // 36 x 0.8: nothing built, so no efficiency
         Assert.Equal(29, PlayerPrefs.GetInt("BestScore"));
+        Assert.Equal(29, ScoreManager.Instance.bestScore);
 
         g.Run("click EndYearContinue");
         Assert.Contains("YearTitle: \"Year 2\"", g.Ui());

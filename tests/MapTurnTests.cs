@@ -114,8 +114,10 @@ public class MapTurnTests
     {
         using var game = new Session().Start();
         var cards = CarouselManager.Instance.carouselCards;
+        cards[0].Populate(ScriptableObject.CreateInstance<CardBuildingHouse>());
         var drawn = cards.Select(c => c.Card).ToList();
         game.Run("rclick " + Id(cards[0]), "rclick " + Id(cards[1])); // freezing is exclusive
+        Assert.Equal(Constants.COLOR_HOUSE_BUILDING, cards[0].GetComponent<UnityEngine.UI.Image>().color);
         Assert.Single(game.Ui().Split('\n'), l => l.EndsWith(", frozen"));
         Assert.Contains($"{Id(cards[1])} Card(Clone): card {drawn[1].GetName()}, FaceUp, frozen", game.Ui());
 

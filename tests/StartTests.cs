@@ -22,5 +22,10 @@ public class StartTests
         game.Click("ArtifactChoiceName");
         Assert.Single(ArtifactManager.Instance.OwnedArtifacts);
         Assert.Equal(GameState.Idle, GameManager.Instance.gameState);
+
+        var seed = GameManager.Instance.DEBUG_SEED.text;
+        UnityEngine.Object.Instantiate(GameManager.Instance.gameObject); // a second manager gives way to the first
+        game.Run("wait 0.1");
+        Assert.Equal(seed, GameManager.Instance.DEBUG_SEED.text);
     }
 }

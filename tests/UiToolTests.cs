@@ -47,6 +47,11 @@ public class UiToolTests
         Assert.Contains($"ChainMainIcon: sprite {bd.buildingName}", game.Ui());
         game.Run("leave ChainMain");
         Assert.DoesNotContain("ChainMainName", game.Ui());
+
+        var outline = Find("ShowDeck").AddComponent<Outline>(); // offsets (1, -1)
+        Find("ShowDeck").AddComponent<ButtonOutlineHighlight>();
+        game.Run("hover ShowDeck", "leave ShowDeck");
+        Assert.Equal(new Vector2(1, -1), outline.effectDistance);
     }
 
     [Fact]
@@ -57,7 +62,7 @@ public class UiToolTests
         DeckManager.Instance.discardedCards.Add(Card("Mill"));
         Assert.Contains("DeckCount: \"1\"", game.Ui());
 
-        game.Run("key D");
+        game.Run("key D", "key D"); // D again while it shows
         var ui = game.Ui();
         Assert.Equal(GameState.ViewDeck, GameManager.Instance.gameState);
         Assert.Contains("DeckTitle: \"Deck\"", ui);
@@ -110,6 +115,10 @@ public class UiToolTests
         Assert.Equal(3, deck.deckCards.Count);
         Assert.Contains("DeckCount: \"3\"", game.Ui());
         Assert.Empty(Find("DiscardArea").GetComponentsInChildren<CardUI>());
+
+        Play(game, deck.DrawMultipleCards(2, 0.1f, mill, 2)); // one mill in the deck: the second card is drawn at random
+        Assert.Equal(mill, deck.handCards[0].Card);
+        Assert.Equal(2, deck.handCards.Count);
     }
 
     [Fact]
@@ -127,7 +136,7 @@ public class UiToolTests
         Assert.Equal(new CardBase[] { farm }, Find("DestroyCards").GetComponentsInChildren<CardUI>().Select(c => c.Card));
         Assert.Contains("CardChoiceOk: [button, disabled]", game.Ui());
 
-        game.Run("click " + offered[2].gameObject.GetInstanceID(), "click CardChoiceOk");
+        game.Run("click " + offered[2].gameObject.GetInstanceID(), "click CardChoiceMinimize", "click CardChoiceReturn", "click CardChoiceOk");
         Assert.Equal(new[] { farm, offered[2].Card }, DeckManager.Instance.deckCards);
         Assert.False(Find("CardChoicePanel").activeSelf);
         Assert.Contains("DeckCount: \"2\"", game.Ui());

@@ -380,7 +380,7 @@ public class ChoiceCardManager : MonoBehaviour
     {
         ReturnMinimizeButton.gameObject.SetActive(true);
         CardDetails.Instance.Close();
-        StartCoroutine(FadeOutPanel(true));
+        StartCoroutine(FadeOutPanel(false));
     }
     public void Maximize()
     {

@@ -133,6 +133,7 @@ namespace UnityEngine
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
+        public static bool isDebugBuild => false; // the host plays a release build
     }
 
     public static class Random

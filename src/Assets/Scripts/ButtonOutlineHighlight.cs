@@ -10,13 +10,13 @@ public class ButtonOutlineHighlight : MonoBehaviour, IPointerEnterHandler, IPoin
 
     private Outline outline;
     private Color originalColor;
-    private float originalThickness;
+    private Vector2 originalDistance;
 
     void Awake()
     {
         outline = GetComponent<Outline>();
         originalColor = outline.effectColor;
-        originalThickness = outline.effectDistance.x;
+        originalDistance = outline.effectDistance;
     }
 
     public void OnPointerEnter(PointerEventData eventData)
@@ -28,6 +28,6 @@ public class ButtonOutlineHighlight : MonoBehaviour, IPointerEnterHandler, IPoin
     public void OnPointerExit(PointerEventData eventData)
     {
         outline.effectColor = originalColor;
-        outline.effectDistance = new Vector2(originalThickness, originalThickness);
+        outline.effectDistance = originalDistance;
     }
 }

@@ -90,7 +90,7 @@ public class ResourceBuilding : BuildingBase
         var boundProducers = neighborProducers
             .Where(rb =>
                 rb != null &&
-                rb.ProvidesOutputTo(this) &&
+                rb.boundConsumers.Contains(this) &&
                 rb.buildingData?.outputResources != null &&
                 rb.buildingData.outputResources.Any(output => buildingData.inputResources.Contains(output))
             )

@@ -144,7 +144,6 @@ public class ArtifactChoiceManager : MonoBehaviour
                     .GetComponent<ArtifactUiChoiceDisplay>();
             artifactUiChoiceDisplay.SetUp(artifact);
             artifactUiChoiceDisplay.destroyArtifact = true;
-            GameAnalyticsManager.Instance.TrackArtifactOffered(artifact.id.ToString(), "reward");
         }
     }
 

@@ -10,7 +10,7 @@ public abstract class BuildingBase : MonoBehaviour
     public int PlacedOnTurn { get; private set; } // calendar turn number (1-based)
 
     [Header("Inbound")]
-    [SerializeField] private List<ResourceBuilding> inboundProducers = new List<ResourceBuilding>(); // producers that feed it now
+    [SerializeField] private List<ResourceBuilding> inboundProducers = new List<ResourceBuilding>(); // producers bound to it, producing or not
 
     public abstract void ProductionCalculationAndDisplay(List<TileNode> neighbors);
 

@@ -468,7 +468,7 @@ public class CardUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler,
             return;
         }
 
-        cardImage.color = Constants.COLOR_RESOURCE_BUILDING;
+        cardImage.color = Card.GetBackgroundColor();
         Card.cardState = CardBase.CardState.idle;
 
         ResetYPosition();
@@ -558,7 +558,8 @@ public class CardUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler,
         // If question mark is displayed, fade it out first (80ms), animating after that
         if (QuestionMarkReference != null && QuestionMarkReference.activeSelf)
         {
-            var qmGroup = QuestionMarkReference.GetComponent<CanvasGroup>() ?? QuestionMarkReference.AddComponent<CanvasGroup>();
+            var qmGroup = QuestionMarkReference.GetComponent<CanvasGroup>();
+            if (qmGroup == null) qmGroup = QuestionMarkReference.AddComponent<CanvasGroup>();
 
             qmGroup.alpha = 1f;
 

@@ -29,6 +29,7 @@ public class HouseGainGold : MonoBehaviour
     {
         yield return new WaitForSeconds(duration);
         text.enabled = false;
+        if (icon) icon.gameObject.SetActive(false);
     }
 
     // Floats up, then destroys itself

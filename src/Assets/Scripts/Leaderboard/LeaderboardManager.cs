@@ -27,7 +27,7 @@ public class LeaderboardManager : MonoBehaviour
     private async Task InitializeAsync()
     {
         InitializationOptions options = new InitializationOptions().SetEnvironmentName(EnvironmentName);
-        options.SetProfile(EnvironmentName);
+        options.SetProfile(Debug.isDebugBuild ? debugProfile : EnvironmentName);
         await UnityServices.InitializeAsync(options);
         await SignInAnonymouslyAsync();
     }

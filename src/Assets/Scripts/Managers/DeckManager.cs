@@ -164,7 +164,7 @@ public class DeckManager : MonoBehaviour
 
     public void DisplayCardCollection(List<CardBase> source, string title)
     {
-        gameStateBeforeDisplay = GameManager.Instance.gameState;
+        if (GameManager.Instance.gameState != GameState.ViewDeck) gameStateBeforeDisplay = GameManager.Instance.gameState;
         GameManager.Instance.ChangeState(GameState.ViewDeck);
 
         CardDetails.Instance.Close();
@@ -482,6 +482,7 @@ public class DeckManager : MonoBehaviour
         {
             for (int i = 0; i < specificCount; i++)
             {
+                if (!deckCards.Contains(specificCard)) break;
                 DrawCard(specificCard);
                 drawn++;
                 yield return new WaitForSeconds(delay);

@@ -107,8 +107,8 @@ public class GameManager : MonoBehaviour
 
     private void Awake()
     {
-        if (Instance != null && Instance != this) Destroy(gameObject);
-        else Instance = this;
+        if (Instance != null && Instance != this) { Destroy(gameObject); return; }
+        Instance = this;
 
         int seed = GameRng.ReseedFromTime();
         DEBUG_SEED.text = $"Seed : {seed}";

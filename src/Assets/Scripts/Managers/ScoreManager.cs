@@ -68,6 +68,7 @@ public class ScoreManager : MonoBehaviour
     {
         if (actualScore > bestScore)
         {
+            bestScore = actualScore;
             PlayerPrefs.SetInt("BestScore", actualScore);
             PlayerPrefs.Save();
             Debug.Log($"Saving new best score : {actualScore}");
